@@ -1,0 +1,3 @@
+namespace WpfDock.Classes {
+    public delegate void ProcessEventHandler(object sender, ProcessesEventArgs args);
+}
