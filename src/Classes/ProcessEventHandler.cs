@@ -1,3 +1,6 @@
 namespace WpfDock.Classes {
     public delegate void ProcessEventHandler(object sender, ProcessesEventArgs args);
+
+    public class ProcessesEventArgs : System.EventArgs {
+    }
 }

@@ -5,8 +5,6 @@ using System.Windows.Controls;
 
 namespace WpfDock.Dialogs
 {
-    public delegate void MarginPickerEventHandler(object sender, MarginPickerEventArgs e);
-
     /// <summary>
     /// Carries the margin the user confirmed; only raised after no text box in the window reports a
     /// validation error.
