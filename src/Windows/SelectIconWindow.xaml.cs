@@ -66,6 +66,7 @@ namespace WpfDock.Windows {
 
             if (findIndex == -1 && icon.Tag != null && icon.Tag != "") {
                 InitializeIcons(icon);
+                ApplyFilter();
                 buttonCustomIcons_Click(this, new RoutedEventArgs());
                 findIndex = new List<IconDescription>((IEnumerable<IconDescription>) listBoxIcons.ItemsSource).FindIndex(
                     delegate(IconDescription x) { return x.Equals(icon); });
