@@ -14,12 +14,12 @@ namespace WpfDock.Tests
             ObservableCollection<string> collection = new ObservableCollection<string> { "a", "b", "c" };
 
             collection.MoveDown("a");
-            Assert.Equal(new[] { "b", "a", "c" }, collection.Cast<string>());
+            Assert.Equal(new[] { "b", "a", "c" }, collection);
             collection.MoveUp("c");
-            Assert.Equal(new[] { "b", "c", "a" }, collection.Cast<string>());
+            Assert.Equal(new[] { "b", "c", "a" }, collection);
             collection.MoveUp("b");
             collection.MoveDown("a");
-            Assert.Equal(new[] { "b", "c", "a" }, collection.Cast<string>());
+            Assert.Equal(new[] { "b", "c", "a" }, collection);
 
             Assert.Throws<ArgumentException>(() => collection.MoveUp("d"));
             Assert.Throws<ArgumentException>(() => collection.MoveDown(null));
