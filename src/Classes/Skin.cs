@@ -36,7 +36,7 @@ namespace WpfDock.Classes {
 
             string data = null;
             try {
-                using (FileStream fileStream = new FileStream(filename, FileMode.Open)) {
+                using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read)) {
                     using (TextReader textReader = new StreamReader(fileStream)) {
                         data = textReader.ReadToEnd().Trim();
                     }
@@ -53,41 +53,46 @@ namespace WpfDock.Classes {
                 !data.EndsWith("</Skin>"))
                 throw new ArgumentException("Wrong file format");
 
-            {
+            try {
                 string style = null;
                 using (XmlReader reader = XmlReader.Create(GetStreamForXmlReader(data))) {
-                    while (reader.Read()) {
+                    while (!reader.EOF) {
                         if (reader.NodeType == XmlNodeType.Element) {
                             switch (reader.Name) {
                                 case "Title":
                                     Title = reader.ReadElementContentAsString();
-                                    break;
+                                    continue;
 
                                 case "Description":
                                     Description = reader.ReadElementContentAsString();
-                                    break;
+                                    continue;
 
                                 case "Author":
                                     Author = reader.ReadElementContentAsString();
-                                    break;
+                                    continue;
 
                                 case "Email":
                                     Email = reader.ReadElementContentAsString();
-                                    break;
+                                    continue;
 
                                 case "Www":
                                     Www = reader.ReadElementContentAsString();
-                                    break;
+                                    continue;
 
                                 case "Style":
                                     style = reader.ReadOuterXml();
-                                    break;
+                                    continue;
                             }
                         }
+                        reader.Read();
                     }
                 }
 
                 Style = (ResourceDictionary) XamlReader.Load(GetStreamForXamlReader(style));
+            } catch (XmlException e) {
+                throw new ArgumentException("Wrong file format", e);
+            } catch (XamlParseException e) {
+                throw new ArgumentException("Wrong file format", e);
             }
         }
 
