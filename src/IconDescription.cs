@@ -91,13 +91,13 @@ namespace WpfDock
         /// <param name="tag">An icon's string</param>
         public IconDescription(String file, String name, Icon icon, Size size, PixelFormat color, String tag)
         {
-            // The tag's first field, up to the first ';', is taken as a file path. A null tag, a
-            // tag with no ';' (Substring gets -1 and throws) or an invalid path all land in the
-            // catch and count as missing.
+            // The tag's path is all before its last two ';', so a path may hold ';' itself. A null
+            // tag, a tag with fewer than two ';' (Substring gets -1 and throws) or an invalid path
+            // all land in the catch and count as missing.
             bool exists = true;
             try
             {
-                exists = new FileInfo(tag.Substring(0, tag.IndexOf(';'))).Exists;
+                exists = new FileInfo(tag.Substring(0, tag.LastIndexOf(';', tag.LastIndexOf(';') - 1))).Exists;
             }
             catch
             {

@@ -205,7 +205,7 @@ namespace WpfDock.Windows {
                 return;
             }
 
-            string originFile = icon.Tag.Substring(0, icon.Tag.IndexOf(';'));
+            string originFile = icon.Tag.Substring(0, icon.Tag.LastIndexOf(';', icon.Tag.LastIndexOf(';') - 1));
             InitializeIcons(originFile);
         }
 
