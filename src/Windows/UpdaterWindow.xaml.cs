@@ -204,7 +204,7 @@ namespace WpfDock.Windows {
             string filename = Path.Combine(Path.GetTempPath(), responseFilename);
 
             if (!worker.CancellationPending)
-                using (FileStream stream = File.OpenWrite(filename)) {
+                using (FileStream stream = File.Create(filename)) {
                     using (Stream responseStream = response.GetResponseStream()) {
                         byte[] buffer = new byte[4096];
                         int count = 0;
@@ -223,6 +223,7 @@ namespace WpfDock.Windows {
                 }
 
             if (worker.CancellationPending) {
+                response.Close();
                 File.Delete(filename);
                 e.Cancel = true;
                 return;
