@@ -111,7 +111,7 @@ namespace WpfDock.Classes
                 // Simulates a release, so DragFinished fires (not Clicked), then LeftButtonUp,
                 // capture is released and the state is reset. The sender is this helper, not the
                 // target. IsDragCancelled stays true until the next press.
-                this.PreviewMouseLeftButtonUpHandler(this, new MouseButtonEventArgs(Mouse.PrimaryDevice, (int)(DateTime.Now - (new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime())).TotalSeconds, MouseButton.Left));
+                this.PreviewMouseLeftButtonUpHandler(this, new MouseButtonEventArgs(Mouse.PrimaryDevice, Environment.TickCount, MouseButton.Left));
             }
         }
 
