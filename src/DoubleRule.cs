@@ -24,23 +24,23 @@ namespace WpfDock
         /// Expects a string; any other value type throws a cast exception rather than failing
         /// validation.
         /// </summary>
-        public override ValidationResult Validate(object _value,
+        public override ValidationResult Validate(object value,
             System.Globalization.CultureInfo cultureInfo)
         {
-            double _temp = 0;
-            if (((string)_value).Length == 0)
+            double number = 0;
+            if (((string)value).Length == 0)
                 return new ValidationResult(false, "Empty field.");
             try
             {
-                if (((string)_value).Length > 0)
-                    _temp = Double.Parse((string)_value, NumberStyles.Any);
+                if (((string)value).Length > 0)
+                    number = Double.Parse((string)value, NumberStyles.Any);
             }
             catch (Exception)
             {
                 return new ValidationResult(false, "Illegal characters.");
             }
             // Bounds are inclusive; with the defaults every finite number passes.
-            if ((_temp < Min) || (_temp > Max))
+            if ((number < Min) || (number > Max))
             {
                 return new ValidationResult(false,
                     "Not in the range " + Min + " to " + Max + ".");

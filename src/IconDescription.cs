@@ -197,8 +197,8 @@ namespace WpfDock
             {
                 string fn = m.Groups[1].Value;
                 // Non-numeric fields throw here and end in the catch, which returns null.
-                int iIndex = int.Parse(m.Groups[2].Value);
-                int iIconSize = int.Parse(m.Groups[3].Value);
+                int iconIndex = int.Parse(m.Groups[2].Value);
+                int imageIndex = int.Parse(m.Groups[3].Value);
 
                 if (fn == null)
                     return null;
@@ -211,12 +211,12 @@ namespace WpfDock
                 // A file that cannot be loaded, or an index outside the file's icons or images,
                 // also ends in the catch and returns null.
                 mi.Load(file.FullName);
-                SingleIcon si = mi[iIndex];
-                IconImage ii = si[iIconSize];
+                SingleIcon si = mi[iconIndex];
+                IconImage ii = si[imageIndex];
 
-                // The tag is rebuilt as "full path;index;size", the same form FromString reads.
-                // The constructor then checks that path again.
-                return new IconDescription(file.Name, si.Name, ii.Icon, ii.Size.ToSize(), ii.PixelFormat, file.FullName + ";" + iIndex + ";" + iIconSize);
+                // The tag is rebuilt as "full path;icon index;image index", the same form FromString
+                // reads. The constructor then checks that path again.
+                return new IconDescription(file.Name, si.Name, ii.Icon, ii.Size.ToSize(), ii.PixelFormat, file.FullName + ";" + iconIndex + ";" + imageIndex);
             }
             catch { }
 

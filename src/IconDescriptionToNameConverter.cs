@@ -21,22 +21,22 @@ namespace WpfDock
 
             IconDescription desc = (IconDescription)value;
 
-            String RESULT = "";
+            String result = "";
 
             // For File "icons.dll", Name "Open", a 32x32 size and Format32bppArgb, the result is
             // "icons.dll (Open), 32x32, Format32bppArgb". With an empty name it is "icons.dll,
             // 32x32, Format32bppArgb".
             if (desc.Name != null)
-                RESULT = desc.Name;
+                result = desc.Name;
             if (desc.File != null)
-                RESULT = desc.File + (RESULT == "" ? "" : " (" + RESULT + ")");
+                result = desc.File + (result == "" ? "" : " (" + result + ")");
 
-            RESULT = RESULT + ", " + desc.Size.Width + "x" + desc.Size.Height;
+            result = result + ", " + desc.Size.Width + "x" + desc.Size.Height;
             // A pixel format value of 0 is left out of the label.
             if (desc.Color != 0)
-                RESULT = RESULT + ", " + desc.Color;
+                result = result + ", " + desc.Color;
 
-            return RESULT;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

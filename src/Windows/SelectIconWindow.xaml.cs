@@ -138,23 +138,23 @@ namespace WpfDock.Windows {
             foreach (FileInfo fileInfo in fileInfos) {
                 try {
                     multiIcon.Load(fileInfo.FullName);
-                    int i1 = 0;
+                    int iconIndex = 0;
                     foreach (SingleIcon singleIcon in multiIcon) {
-                        int i2 = 0;
+                        int imageIndex = 0;
                         foreach (IconImage iconImage in singleIcon) {
                             if (iconImage.Size.Width < 32 || iconImage.Size.Height < 32) {
-                                ++i2;
+                                ++imageIndex;
                                 continue;
                             }
 
                             defaultIcons.Add(new IconDescription(fileInfo.Name, singleIcon.Name,
                                                                  iconImage.Icon, iconImage.Size.ToSize(),
                                                                  iconImage.PixelFormat,
-                                                                 fileInfo.FullName + ";" + i1 + ";" + i2));
-                            ++i2;
+                                                                 fileInfo.FullName + ";" + iconIndex + ";" + imageIndex));
+                            ++imageIndex;
                         }
 
-                        ++i1;
+                        ++iconIndex;
                     }
                 } catch {
                 }
@@ -177,23 +177,23 @@ namespace WpfDock.Windows {
             try {
                 customIcons.Clear();
                 multiIcon.Load(fileInfo.FullName);
-                int i1 = 0;
+                int iconIndex = 0;
                 foreach (SingleIcon singleIcon in multiIcon) {
-                    int i2 = 0;
+                    int imageIndex = 0;
                     foreach (IconImage iconImage in singleIcon) {
                         if (iconImage.Size.Width < 32 || iconImage.Size.Height < 32) {
-                            ++i2;
+                            ++imageIndex;
                             continue;
                         }
 
                         customIcons.Add(new IconDescription(fileInfo.Name, singleIcon.Name,
                                                             iconImage.Icon, iconImage.Size.ToSize(),
                                                             iconImage.PixelFormat,
-                                                            fileInfo.FullName + ";" + i1 + ";" + i2));
-                        ++i2;
+                                                            fileInfo.FullName + ";" + iconIndex + ";" + imageIndex));
+                        ++imageIndex;
                     }
 
-                    ++i1;
+                    ++iconIndex;
                 }
             } catch {
                 MessageBox.Show(this, "Unsupported file", "Warning!", MessageBoxButton.OK, MessageBoxImage.Warning);
