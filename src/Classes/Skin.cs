@@ -97,7 +97,7 @@ namespace WpfDock.Classes {
         }
 
         private Stream GetStreamForXmlReader(string data) {
-            return new System.IO.MemoryStream(Encoding.UTF8.GetBytes(data.ToCharArray()));
+            return new MemoryStream(Encoding.UTF8.GetBytes(data));
         }
 
         private Stream GetStreamForXamlReader(string data) {
@@ -106,7 +106,7 @@ namespace WpfDock.Classes {
             data = new Regex(@"\$\{([\w]+(?:\.[\w]+)*)\}").Replace(data, "{Binding Path=$1, RelativeSource={RelativeSource TemplatedParent}}");
             data = data.Trim();
 
-            return new System.IO.MemoryStream(Encoding.UTF8.GetBytes(data.ToCharArray()));
+            return new MemoryStream(Encoding.UTF8.GetBytes(data));
         }
     }
 }

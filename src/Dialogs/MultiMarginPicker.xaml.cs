@@ -107,7 +107,6 @@ namespace WpfDock.Dialogs
                             sb.Append(" " + error.ErrorContent.ToString());
                             sb.Append("\r\n");
                         }
-                        sb.ToString();
                     }
                 }
             }

@@ -160,11 +160,9 @@ namespace WpfDock.Windows {
                 }
             }
 
-            {
-                DirectoryInfo[] directoryInfos = di.GetDirectories();
-                foreach (DirectoryInfo directoryInfo in directoryInfos) {
-                    InitializeIcons(directoryInfo);
-                }
+            DirectoryInfo[] directoryInfos = di.GetDirectories();
+            foreach (DirectoryInfo directoryInfo in directoryInfos) {
+                InitializeIcons(directoryInfo);
             }
         }
 

@@ -67,7 +67,7 @@ namespace WpfDock.Windows {
                 textBlockDownloadPercentage.Text = String.Format("{0}%", e.ProgressPercentage);
                 textBlockDownloadDetails.Text = String.Format("Downloaded: {0} / {1} kB, Left: {2:HH:mm:ss}",
                     position / 1024, length / 1024,
-                    DateTime.MinValue.Add(TimeSpan.FromSeconds((double)(length - position) * (double)(DateTime.Now - startTime).TotalSeconds / (double)position)));
+                    DateTime.MinValue.Add(TimeSpan.FromSeconds((length - position) * (DateTime.Now - startTime).TotalSeconds / position)));
             };
             worker.WorkerReportsProgress = true;
             worker.WorkerSupportsCancellation = true;
