@@ -49,8 +49,7 @@ namespace WpfDock.Dialogs
         public event MarginPickerEventHandler DialogOk;
 
         /// <summary>
-        /// Copies the delegate into nothing before invoking, so a handler removed between the null
-        /// check and the call can still be run.
+        /// Raises DialogOk when it has a handler.
         /// </summary>
         protected virtual void OnDialogOk(MarginPickerEventArgs e)
         {
