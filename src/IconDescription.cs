@@ -91,13 +91,12 @@ namespace WpfDock
         /// <param name="tag">An icon's string</param>
         public IconDescription(String file, String name, Icon icon, Size size, PixelFormat color, String tag)
         {
-            // The tag's path is all before its last two ';', so a path may hold ';' itself. A null
-            // tag, a tag with fewer than two ';' (Substring gets -1 and throws) or an invalid path
-            // all land in the catch and count as missing.
+            // A null tag, a tag with fewer than two ';' (GetTagPath throws) or an invalid path all
+            // land in the catch and count as missing.
             bool exists = true;
             try
             {
-                exists = new FileInfo(tag.Substring(0, tag.LastIndexOf(';', tag.LastIndexOf(';') - 1))).Exists;
+                exists = new FileInfo(GetTagPath(tag)).Exists;
             }
             catch
             {
@@ -162,6 +161,15 @@ namespace WpfDock
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// The path of an icon's tag "path;icon index;image index": all before its last two ';', so
+        /// a path may hold ';' itself. Throws when the tag has fewer than two ';'.
+        /// </summary>
+        public static string GetTagPath(string tag)
+        {
+            return tag.Substring(0, tag.LastIndexOf(';', tag.LastIndexOf(';') - 1));
+        }
 
         /// <summary>
         /// Cloning

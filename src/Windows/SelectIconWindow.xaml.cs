@@ -203,7 +203,7 @@ namespace WpfDock.Windows {
                 return;
             }
 
-            string originFile = icon.Tag.Substring(0, icon.Tag.LastIndexOf(';', icon.Tag.LastIndexOf(';') - 1));
+            string originFile = IconDescription.GetTagPath(icon.Tag);
             InitializeIcons(originFile);
         }
 
